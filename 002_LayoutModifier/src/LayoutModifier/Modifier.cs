@@ -279,6 +279,7 @@ namespace LayoutModifier
                 XMLLabelControl xeLogoLabelControl = new XMLLabelControl(document);
                 xeLogoLabelControl.Name = "New Text4";
                 xeLogoLabelControl.TabIndex = 5;
+                xeLogoLabelControl.AutoSize = true;
                 xeLogoLabelControl.TextAlign = ContentAlignment.MiddleRight;
                 xeLogoLabelControl.Size = new Size(28, 18);
                 xeLogoLabelControl.Text = "Logo";
