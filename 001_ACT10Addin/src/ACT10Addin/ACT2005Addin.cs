@@ -4,8 +4,6 @@ using System;
 using System.Windows.Forms;
 using LayoutModifier;
 using Act.Framework;
-using Act.Framework.Globalization;
-using Act.Framework.Controls;
 using System.Security.Cryptography;
 
 #endregion

@@ -10,20 +10,7 @@ using Act;
 using Act.Framework;
 using Act.Framework.Contacts;
 using Act.Framework.Database;
-using Act.Framework.Debugging;
-using Act.Framework.Entities;
-using Act.Framework.MailQueues;
-using Act.Framework.QueueItems;
-using Act.Framework.Licensing;
-using Act.Framework.Groups;
-using Act.Framework.Security;
 using Act.Framework.Fields;
-using Act.Framework.Activities;
-using Act.Framework.Notes;
-using Act.Framework.Opportunities;
-using Act.Framework.Cases;
-using Act.Framework.ComponentModel;
-using Act.Shared.Collections;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.Expando;
 using LayoutModifier;
@@ -46,7 +33,7 @@ namespace ACT10Addin
         // The ACT! API object
         private Act.Framework.ActFramework m_ActFramework;
         // get a unique identifier that refers the selected ACT dtabase
-        private string m_MD5Hash;
+        private string m_MD5Hash = string.Empty;
         // get contact GUIDs
         private Act.Framework.Contacts.ContactList m_GetContactGuid;
         // return the error message
@@ -140,6 +127,8 @@ namespace ACT10Addin
                 strXmlPADFile = in_XmlPADFile;
                 strUserName = in_UserName;
                 strPassword = in_Password;
+                bLogOnEnd = false;
+                bLogOnSuccessful = false;
                 logUtil.WriteLine("initialize LogOn thread");
                 ThreadPool.QueueUserWorkItem(new WaitCallback(LogOn_Thread));
                 logUtil.WriteLine("initialize LogOn thread ok");
@@ -211,10 +200,8 @@ namespace ACT10Addin
                 m_MD5Hash = CreateMD5HashString(in_XmlPADFile + in_UserName);
                 logUtil.WriteLine("CreateMD5HashString ok");
                 SetErrorMessage(ACT9MSG_ErrorCode.NONE);
-                // bLogOnSuccessful is set after bLogOnEnd, while the pumping loop in LogOn watches
-                // only bLogOnEnd.
-                bLogOnEnd = true;
                 bLogOnSuccessful = true;
+                bLogOnEnd = true;
                 logUtil.WriteLine("LogOn_Thread end");
             }
             catch (Exception ex)
@@ -271,6 +258,8 @@ namespace ACT10Addin
             try
             {
                 strXmlPADFile = in_XmlPADFile;
+                bInitialEnd = false;
+                bInitialSuccessful = false;
                 logUtil.WriteLine("Initialize() : start initial thread ");
                 ThreadPool.QueueUserWorkItem(new WaitCallback(Initialize_Thread));
                 logUtil.WriteLine("Initialize() : start initial thread ok");
@@ -367,7 +356,7 @@ namespace ACT10Addin
                                     break;
                                 }
                             }
-                            if (bHasWorldCardLayout == true)
+                            if (bHasWorldCardLayout == true || CLYFiles.Length <= 0)
                             {
                                 bExistedFields = true;
                             }
@@ -380,8 +369,8 @@ namespace ACT10Addin
 
                     if (bExistedFields == true)
                     {
+                        bInitialSuccessful = true;
                         bInitialEnd = true;
-                        bInitialSuccessful = true;                        
                     }
                     else
                     { 
@@ -418,13 +407,12 @@ namespace ACT10Addin
                         logUtil.WriteLine("AddPictureField3 ok ");
                     }
                 }
-                // This clears any busy error left by the retries above. A failure from
-                // AddPictureField therefore leaves bInitialSuccessful unset here and the error
-                // code at NONE.
-                SetErrorMessage(ACT9MSG_ErrorCode.NONE);
-
+                // A failure from AddPictureField leaves bInitialSuccessful false, as Initialize
+                // set it, and keeps the error code that AddPictureField set.
                 if(bAddFieldResult)
                 {
+                    // This clears any busy error left by the retries above.
+                    SetErrorMessage(ACT9MSG_ErrorCode.NONE);
                     logUtil.WriteLine("AddFieldResult :true ");
                     string[] CLYFiles;
                     //get all existed cly files
@@ -434,16 +422,16 @@ namespace ACT10Addin
                     if (CLYFiles == null)
                     {
                         SetErrorMessage(ACT9MSG_ErrorCode.MSG_NOT_FOUND_CLY);
-                        bInitialEnd = true;
                         bInitialSuccessful = true;
+                        bInitialEnd = true;
                         logUtil.WriteLine("CLYFiles == null");
                         return;
                     }
                     if(CLYFiles.Length <= 0)
                     {
                         SetErrorMessage(ACT9MSG_ErrorCode.MSG_NOT_FOUND_CLY);
-                        bInitialEnd = true;
                         bInitialSuccessful = true;
+                        bInitialEnd = true;
                         logUtil.WriteLine("CLYFiles.Length <= 0");
                         return;
                     }
@@ -490,8 +478,7 @@ namespace ACT10Addin
                     }    
                 }
                 logUtil.WriteLine("Modifier layout ok,Initialize_Thread() end");
-                // On the field-failure path bInitialSuccessful keeps whatever value it had before,
-                // because this path does not set it.
+                // On the field-failure path bInitialSuccessful stays false.
                 bInitialEnd = true;
                 
             }
@@ -1323,7 +1310,7 @@ namespace ACT10Addin
                     case FieldID.ACCESS_LEVEL:
                         RetrieveFieldValue(m_ExistedContact, "VWT_CONTACTACCESS.ACCESS_LEVEL", out out_FieldValue);
                         break;
-                    case FieldID.BUSINESSADDR:
+                    case FieldID.BUSINESS_ADDRESS:
                         // This builds "line1, line2, line3;city;state;postal;country". Only
                         // non-empty street lines are joined with ", ", while the city, state,
                         // postal code and country are always added, even when empty. For example,
@@ -1371,7 +1358,7 @@ namespace ACT10Addin
                         strBusinessAddrData = string.Empty;
                         out_FieldValue = strBusinessAddr.ToString();
                         break;
-                    case FieldID.HOMEADDR:
+                    case FieldID.HOME_ADDRESS:
                         // Same layout as the business address, built from the home fields.
                         StringBuilder strHomeAddr = new StringBuilder();
                         bool bHomeAddrFirst = false;
@@ -1457,7 +1444,7 @@ namespace ACT10Addin
                             out_FieldValue = string.Empty;
                             break;
                         }
-                    case FieldID.LOGO:
+                    case FieldID.CUST_LOGO:
                         System.Drawing.Image contactLogoImage;
                         GetImageFromPictureField(ref m_ExistedContact, ref m_DisplayName_Logo, out contactLogoImage);
                         if (contactLogoImage != null)
@@ -1732,7 +1719,7 @@ namespace ACT10Addin
                     case FieldID.COMPANYNAME:
                         m_NewContact.Company = FilterStringSize("TBL_CONTACT.COMPANYNAME", ref in_FieldValue);
                         break;
-                    case FieldID.BUSINESSADDR:
+                    case FieldID.BUSINESS_ADDRESS:
                         // The address arrives as "line1;city;state;postal code;country", and it is
                         // read from the right-hand end. The last four pieces always go to country,
                         // postal code, state and city. Anything to their left becomes line 1.
@@ -1784,7 +1771,7 @@ namespace ACT10Addin
                             return false;
                         }
                         break;
-                    case FieldID.HOMEADDR:
+                    case FieldID.HOME_ADDRESS:
                         // The home address follows the same rules as the business address: the
                         // last four pieces are country, postal code, state and city, the remaining
                         // left-hand pieces are joined into line 1, and fewer than five pieces is
@@ -1836,7 +1823,7 @@ namespace ACT10Addin
                     case FieldID.CUST_CARD_BACK:
                         m_Add_CardBackPath = in_FieldValue;
                         break;
-                    case FieldID.LOGO:
+                    case FieldID.CUST_LOGO:
                         m_Add_LogoPath = in_FieldValue;
                         break;
                     default:
@@ -2243,7 +2230,7 @@ namespace ACT10Addin
                     case FieldID.COMPANYNAME:
                         m_ExistedContact.Company = FilterStringSize("TBL_CONTACT.COMPANYNAME", ref in_FieldValue);
                         break;
-                    case FieldID.BUSINESSADDR:
+                    case FieldID.BUSINESS_ADDRESS:
                         // The business address is parsed the same way as when adding a contact.
                         // The values are only staged in m_ModifyFields, and they are written later
                         // by UpdateFields through UpdateModifiedContact.
@@ -2287,7 +2274,7 @@ namespace ACT10Addin
                             return false;
                         }
                         break;
-                    case FieldID.HOMEADDR:
+                    case FieldID.HOME_ADDRESS:
                         // The home address uses the same right-anchored parsing as the business
                         // address. It needs at least five ';'-separated pieces, or it is rejected.
                         string[] HomeString = in_FieldValue.Split(';');
@@ -2336,7 +2323,7 @@ namespace ACT10Addin
                     case FieldID.CUST_CARD_BACK:
                         m_Modify_CardBackPath = in_FieldValue;
                         break;
-                    case FieldID.LOGO:
+                    case FieldID.CUST_LOGO:
                         m_Modify_LogoPath = in_FieldValue;
                         break;
                     default:

@@ -137,5 +137,14 @@ namespace ACT10Addin
 	    bool GetMD5Hash(out string out_Result, ref int in_Length);
 	    void GetErrorCode(ref int out_ErrorCode);
     }
+
+    /// <summary>
+    /// The COM event interface of WorldCard10. No events are raised, so it declares none.
+    /// </summary>
+    [Guid("FA4EFA0C-348F-4EDD-867E-F967B188A35F"),
+    InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface WorldCard_Events10
+    {
+    }
     #endregion //WorldCard Contact Inforamtion/Field Definition Code
 }
