@@ -838,12 +838,12 @@ namespace ACT10Addin
             {
                 System.Text.StringBuilder stringBuilder;
                 System.Text.StringBuilder resultBuilder = new System.Text.StringBuilder(in_Directory);
-                // The backslash is added only when it is missing, so "C:\Temp" and "C:\Temp\" give
-                // the same result. An empty directory string never reaches this point, because
-                // Directory.Exists returns false for it.
-                if (resultBuilder[resultBuilder.Length - 1] != '\u005C')
+                // The separator (a backslash on Windows) is added only when it is missing, so
+                // "C:\Temp" and "C:\Temp\" give the same result. An empty directory string never
+                // reaches this point, because Directory.Exists returns false for it.
+                if (resultBuilder[resultBuilder.Length - 1] != System.IO.Path.DirectorySeparatorChar)
                 {
-                    resultBuilder.Append('\u005C');
+                    resultBuilder.Append(System.IO.Path.DirectorySeparatorChar);
                 }
                 do
                 {
@@ -1169,13 +1169,9 @@ namespace ACT10Addin
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_COUNTRYNAME", out Fields.BUSINESS_COUNTRYNAME);
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.DEPARTMENT", out Fields.DEPARTMENT);
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.FAX_SUFFIX", out Fields.FAX_SUFFIX);
-                // NAMEPREFIX is filled twice in this method, and the later TBL_CONTACT.NAMEPREFIX
-                // read is the one that remains.
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.NAMESUFFIX", out Fields.NAMEPREFIX);
+                RetrieveFieldValue(m_Contact, "TBL_CONTACT.NAMESUFFIX", out Fields.NAMESUFFIX);
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.CATEGORY", out Fields.CATEGORY);
-                // Like the add and modify paths, this reads MOBILE_SUFFIX into MOBILE_PHONE, and
-                // it runs after MOBILE_PHONE, so the suffix value is the one that remains.
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.MOBILE_SUFFIX", out Fields.MOBILE_PHONE);
+                RetrieveFieldValue(m_Contact, "TBL_CONTACT.MOBILE_SUFFIX", out Fields.MOBILE_SUFFIX);
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER5", out Fields.USER5);
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER3", out Fields.USER3);
                 RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_LINE1", out Fields.HOME_LINE1);
@@ -1596,8 +1592,8 @@ namespace ACT10Addin
 
         /// <summary>
         /// This adds a whole contact in one call from an ACT9ContactFields record. Reference values
-        /// set to null are skipped. Dates are not written here, so BIRTHDATE and the other dates
-        /// are ignored by this path.
+        /// set to null are skipped. Of the dates only BIRTHDATE is written, and only when it is
+        /// set; the other dates are ignored by this path.
         /// </summary>
         public bool AddContact(ref ACT9ContactFields Fields)
         {
@@ -1618,9 +1614,7 @@ namespace ACT10Addin
                 AddFieldValue(newContact, "TBL_CONTACT.DEPARTMENT", Fields.DEPARTMENT);
                 AddFieldValue(newContact, "TBL_CONTACT.FAX_SUFFIX", Fields.FAX_SUFFIX);
                 AddFieldValue(newContact, "TBL_CONTACT.CATEGORY", Fields.CATEGORY);
-                // MOBILE_SUFFIX is filled from MOBILE_PHONE, the same pairing used in
-                // UpdateFields.
-                AddFieldValue(newContact, "TBL_CONTACT.MOBILE_SUFFIX", Fields.MOBILE_PHONE);
+                AddFieldValue(newContact, "TBL_CONTACT.MOBILE_SUFFIX", Fields.MOBILE_SUFFIX);
                 AddFieldValue(newContact, "TBL_CONTACT.USER5", Fields.USER5);
                 AddFieldValue(newContact, "TBL_CONTACT.USER3", Fields.USER3);
                 AddFieldValue(newContact, "TBL_CONTACT.HOME_LINE1", Fields.HOME_LINE1);
@@ -2092,9 +2086,7 @@ namespace ACT10Addin
                     UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.DEPARTMENT", m_ModifyFields["DEPARTMENT"], FieldType.String);
                     UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.FAX_SUFFIX", m_ModifyFields["FAX_SUFFIX"], FieldType.String);
                     UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.CATEGORY", m_ModifyFields["CATEGORY"], FieldType.String);
-                    // The MOBILE_SUFFIX column is fed from the "MOBILE_PHONE" key, and the add and
-                    // get paths pair them the same way.
-                    UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.MOBILE_SUFFIX", m_ModifyFields["MOBILE_PHONE"], FieldType.String);
+                    UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.MOBILE_SUFFIX", m_ModifyFields["MOBILE_SUFFIX"], FieldType.String);
                     UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.USER5", m_ModifyFields["USER5"], FieldType.String);
                     UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.USER3", m_ModifyFields["USER3"], FieldType.String);
                     UpdateFieldValue(ref m_ExistedContact, "TBL_CONTACT.HOME_LINE1", m_ModifyFields["HOME_LINE1"], FieldType.String);
