@@ -271,9 +271,6 @@ namespace MitaNix
 			[MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)]
 			public string strConvertedAccountId;
 		    
-			/// <summary>
-			/// Written on create and update but never filled on read.
-			/// </summary>
 			[MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)]
 			public string strConvertedContactId;
 		    

@@ -612,6 +612,7 @@ namespace MitaNix
                 if (Lead.ConvertedDate != null)
                     crd.dtConvertedDate = (System.DateTime)Lead.ConvertedDate;
 				crd.strConvertedAccountId = Lead.ConvertedAccountId;
+				crd.strConvertedContactId = Lead.ConvertedContactId;
 				crd.strConvertedOpportunityId = Lead.ConvertedOpportunityId;
                 crd.bIsUnreadByOwner = (bool)Lead.IsUnreadByOwner;
                 if (Lead.CreatedDate != null)
@@ -865,9 +866,6 @@ namespace MitaNix
 		}
 
         
-        /// <summary>
-        /// Unlike the contact update, arNullField is never applied here.
-        /// </summary>
         public bool UpdateLeadRecord(COM_LEAD_RECORD_DATA crd,
             string[] arNullField,
             out DateTime dtLastModified)
@@ -878,6 +876,8 @@ namespace MitaNix
 				sObject[] sObjects = new sObject[1];
 				Lead lead = new Lead();
 				
+				// Names the fields to clear on the server, as for contacts.
+				lead.fieldsToNull = arNullField;
 				CRDtoLead(ref lead, ref crd);
                 sObjects[0] = lead;
 				SaveResult[] sr = m_Binding.update(sObjects);

@@ -16,8 +16,11 @@ namespace ScanManager
         {
             if (args.Length >= 4 && args[0] == "act")
                 return Act(args[1], args[2], args[3], args.Length > 4 ? args[4] : null) ? 0 : 1;
+            if (args.Length == 4 && args[0] == "crm")
+                return Crm.Run(args[1], args[2], args[3]) ? 0 : 1;
 
             Console.Error.WriteLine("usage: ScanManager act <pad> <user> <password> [<cards-file>]");
+            Console.Error.WriteLine("       ScanManager crm <user> <password> <cards-file>");
             return 2;
         }
 
