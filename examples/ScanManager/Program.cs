@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using ACT10Addin;
 
 namespace ScanManager
@@ -18,9 +19,18 @@ namespace ScanManager
                 return Act(args[1], args[2], args[3], args.Length > 4 ? args[4] : null) ? 0 : 1;
             if (args.Length == 4 && args[0] == "crm")
                 return Crm.Run(args[1], args[2], args[3]) ? 0 : 1;
+            if (args.Length == 5 && args[0] == "wait")
+            {
+                ScanWindow window = new ScanWindow(delegate { Act(args[1], args[2], args[3], args[4]); });
+                Console.WriteLine("Waiting for \"Scan Business Cards\" (Ctrl+C ends)");
+                Application.Run();
+                GC.KeepAlive(window);
+                return 0;
+            }
 
             Console.Error.WriteLine("usage: ScanManager act <pad> <user> <password> [<cards-file>]");
             Console.Error.WriteLine("       ScanManager crm <user> <password> <cards-file>");
+            Console.Error.WriteLine("       ScanManager wait <pad> <user> <password> <cards-file>");
             return 2;
         }
 

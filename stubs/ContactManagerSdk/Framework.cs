@@ -122,6 +122,14 @@ namespace Act.Framework
             }
         }
 
+        /// <summary>
+        /// The contact layouts: "&lt;location&gt;/&lt;name&gt;-database files/Layouts".
+        /// </summary>
+        public string LayoutsFolder
+        {
+            get { return Path.Combine(Path.Combine(Location, Name + "-database files"), "Layouts"); }
+        }
+
         public FieldDescriptor FindField(string tableName, string columnName)
         {
             return Fields.Find(f => string.Compare(f.TableName, tableName, true) == 0 && string.Compare(f.ColumnName, columnName, true) == 0);
