@@ -102,37 +102,39 @@ namespace ScanManager
 
         /// <summary>
         /// Copies a card's fields into a contact and a lead; an empty value clears the field.
-        /// Addresses "line1;city;state;postal code;country" are read from the right.
         /// </summary>
         private static void Fill(Card card, object contact, object lead, List<string> contactNulls, List<string> leadNulls)
+        {
+            Fill(card, contact, 1, contactNulls);
+            Fill(card, lead, 2, leadNulls);
+        }
+
+        /// <summary>
+        /// Copies a card's fields into the record whose names stand in the given column of
+        /// s_Fields. Addresses "line1;city;state;postal code;country" are read from the right.
+        /// </summary>
+        private static void Fill(Card card, object record, int column, List<string> nulls)
         {
             foreach (KeyValuePair<string, string> field in card.Fields)
             {
                 string[] map = Array.Find(s_Fields, m => m[0] == field.Key);
-                if (map == null)
+                if (map == null || map[column] == null)
                     continue;
-                string[] names = { map[1], map[2] };
-                object[] records = { contact, lead };
-                List<string>[] nulls = { contactNulls, leadNulls };
-                for (int i = 0; i < 2; i++)
+                string name = map[column];
+                if (!field.Key.EndsWith("_ADDRESS"))
                 {
-                    if (names[i] == null)
-                        continue;
-                    if (!field.Key.EndsWith("_ADDRESS"))
-                    {
-                        Set(records[i], names[i], field.Value, nulls[i]);
-                        continue;
-                    }
-                    List<string> parts = new List<string>(field.Value.Split(';'));
-                    while (parts.Count < 5)
-                        parts.Insert(0, "");
-                    string street = string.Join(", ", parts.GetRange(0, parts.Count - 4).ToArray()).Trim(',', ' ');
-                    Set(records[i], names[i] + "Street", street, nulls[i]);
-                    Set(records[i], names[i] + "City", parts[parts.Count - 4], nulls[i]);
-                    Set(records[i], names[i] + "State", parts[parts.Count - 3], nulls[i]);
-                    Set(records[i], names[i] + "PostalCode", parts[parts.Count - 2], nulls[i]);
-                    Set(records[i], names[i] + "Country", parts[parts.Count - 1], nulls[i]);
+                    Set(record, name, field.Value, nulls);
+                    continue;
                 }
+                List<string> parts = new List<string>(field.Value.Split(';'));
+                while (parts.Count < 5)
+                    parts.Insert(0, "");
+                string street = string.Join(", ", parts.GetRange(0, parts.Count - 4).ToArray()).Trim(',', ' ');
+                Set(record, name + "Street", street, nulls);
+                Set(record, name + "City", parts[parts.Count - 4], nulls);
+                Set(record, name + "State", parts[parts.Count - 3], nulls);
+                Set(record, name + "PostalCode", parts[parts.Count - 2], nulls);
+                Set(record, name + "Country", parts[parts.Count - 1], nulls);
             }
         }
 

@@ -107,7 +107,7 @@ namespace Act.Framework.Contacts
         /// </summary>
         public ContactFieldDescriptor GetContactFieldDescriptor(string name, bool isRealName)
         {
-            FieldDescriptor field = Contact.FindField(m_Database, name);
+            FieldDescriptor field = m_Database.FindField(name);
             return field == null ? null : new ContactFieldDescriptor(field);
         }
     }
@@ -242,18 +242,9 @@ namespace Act.Framework.Contacts
             }
         }
 
-        internal static FieldDescriptor FindField(ContactDatabase database, string name)
-        {
-            int dot = name.IndexOf('.');
-            lock (database)
-            {
-                return dot < 0 ? null : database.FindField(name.Substring(0, dot), name.Substring(dot + 1));
-            }
-        }
-
         internal FieldDescriptor GetField(string name)
         {
-            FieldDescriptor field = FindField(m_Database, name);
+            FieldDescriptor field = m_Database.FindField(name);
             if (field == null)
                 throw new ArgumentException("The field " + name + " does not exist.");
             return field;

@@ -130,9 +130,15 @@ namespace Act.Framework
             get { return Path.Combine(Path.Combine(Location, Name + "-database files"), "Layouts"); }
         }
 
-        public FieldDescriptor FindField(string tableName, string columnName)
+        /// <summary>
+        /// Finds a field by its "TABLE.COLUMN" name, ignoring case; null when there is none.
+        /// </summary>
+        public FieldDescriptor FindField(string name)
         {
-            return Fields.Find(f => string.Compare(f.TableName, tableName, true) == 0 && string.Compare(f.ColumnName, columnName, true) == 0);
+            lock (this)
+            {
+                return Fields.Find(f => string.Compare(f.TableName + "." + f.ColumnName, name, true) == 0);
+            }
         }
     }
 }
