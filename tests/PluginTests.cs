@@ -167,6 +167,11 @@ namespace Tests
 
             Assert.True(toolbar.Contains(Urn));
             Assert.NotNull(Shown(host, Urn));
+
+            // The contact list view leaves the Tools menu with one item.
+            host.ShowView(ActApplication.ContactListView);
+            CommandBarControl tools = host.Explorer.CommandBarCollection["Connected Menus"].ControlCollection["act-ui://com.act/application/menu/tools"];
+            Assert.Single(tools.SubItems, c => c.Urn == Urn);
         }
 
         [Fact]

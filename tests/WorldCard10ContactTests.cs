@@ -201,6 +201,14 @@ namespace Tests
             Guid other = Guid.NewGuid();
             Assert.False(worldCard.UpdateModifiedContact(ref other));
             Assert.Equal((int)ACT9MSG_ErrorCode.MSG_MODIFY_CONTACT_ERROR, WorldCard10LogOnTests.ErrorCode(worldCard));
+
+            // An image staged for one contact is not written onto the next contact modified.
+            Guid second = AddCard(worldCard, "John Smith", "Globex");
+            Assert.True(worldCard.ModifyStringFieldValue(ref guid, (ulong)FieldID.CUST_CARD_FRONT, NewImage(Color.Blue)));
+            Assert.True(worldCard.ModifyStringFieldValue(ref second, (ulong)FieldID.JOBTITLE, "Buyer"));
+            Assert.True(worldCard.UpdateModifiedContact(ref second));
+            worldCard.CloseExistedContact();
+            Assert.Equal("", Get(worldCard, second, FieldID.CUST_CARD_FRONT));
         }
 
         [Fact]

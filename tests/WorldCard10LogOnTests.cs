@@ -58,9 +58,12 @@ namespace Tests
             Assert.False(worldCard.GetMD5Hash(out hash, ref length));
             Assert.Equal((int)ACT9MSG_ErrorCode.MSG_GET_CONTACTID_ERROR, ErrorCode(worldCard));
 
-            Assert.True(worldCard.LogOn(TestFiles.CopySampleDatabase(), "Chris", ""));
+            string pad = TestFiles.CopySampleDatabase();
+            Assert.True(worldCard.LogOn(pad, "Chris", ""));
             Assert.False(worldCard.LogOn(Path.Combine(TestFiles.NewFolder(), "Missing.pad"), "Chris", ""));
             Assert.Equal((int)ACT9MSG_ErrorCode.MSG_NOT_FOUND_PAD, ErrorCode(worldCard));
+            // Each call gives its own result, not the one left by the call before.
+            Assert.True(worldCard.LogOn(pad, "Chris", ""));
         }
 
         [Fact]

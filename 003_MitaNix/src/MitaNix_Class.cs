@@ -127,6 +127,9 @@ namespace MitaNix
 				string SOQLString = "Select AccountNumber, Name from Account";
 				qr = m_Binding.query(SOQLString);
 				m_strErrorMessage = null;
+				// The service leaves out the record array when no account exists.
+				if (qr.records == null)
+					return 0;
 
 				string strName;
 				for (int i=0; i<qr.records.Length; i++)
@@ -417,6 +420,8 @@ namespace MitaNix
                 
 				m_qrContactId = m_Binding.query(SOQLString);
 				m_strErrorMessage = null;
+				if (m_qrContactId.records == null)
+					return 0;
 				return m_qrContactId.records.Length;
 			}
 			catch (Exception e)
@@ -435,6 +440,8 @@ namespace MitaNix
 
 				m_qrContactId = m_Binding.query(SOQLString);
 				m_strErrorMessage = null;
+				if (m_qrContactId.records == null)
+					return 0;
 				return m_qrContactId.records.Length;
 			}
 			catch (Exception e)
@@ -995,7 +1002,8 @@ namespace MitaNix
 
 
 		/// <summary>
-		/// Deletes every case linked to the contact, but only the first delete result is checked.
+		/// Deletes the cases linked to the contact that the first query batch returns, and fails
+		/// on the first delete result that failed.
 		/// </summary>
 		private bool DelContactCase(string strId) {
             try{
@@ -1004,19 +1012,22 @@ namespace MitaNix
 			    if(qr.size == 0) {
 				    return true;
 			    }
-			    string[] ids = new string[qr.size];
-			    for (int i = 0; i < qr.size; ++i) {
+			    string[] ids = new string[qr.records.Length];
+			    for (int i = 0; i < qr.records.Length; ++i) {
 					ids[i] = qr.records[i].Id;
 			    }
 
 			    DeleteResult[] drDeleteResult = m_Binding.delete(ids);
+			    int iFailed = 0;
+			    while (iFailed < drDeleteResult.Length && drDeleteResult[iFailed].success == true)
+				    ++iFailed;
 
-			    if (drDeleteResult[0].success == true)
+			    if (iFailed == drDeleteResult.Length)
 			    {
 				    m_strErrorMessage = null;
 				    return true;
 			    }
-			    m_strErrorMessage = drDeleteResult[0].errors[0].message; 
+			    m_strErrorMessage = drDeleteResult[iFailed].errors[0].message; 
 			    return false;
             }
             catch (Exception e) {

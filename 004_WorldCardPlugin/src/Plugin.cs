@@ -155,6 +155,10 @@ namespace WorldCard.Plugin
 					break;
 
 				 case CONTACT_LIST_TOOLBAR:
+					if (MenuItemExists( m_URN ) )
+					{
+					   RemoveMenuItem(m_URN);
+					}
 					AddMenuItem( m_URN, "Scan Business Cards", "Scan Business Cards", handler );
 					if( !(bResult = ToolbarItemItemExists(CONTACT_LIST_TOOLBAR, m_URN)) )
 					{
@@ -163,7 +167,7 @@ namespace WorldCard.Plugin
 					break;
 
 				 default:
-					return;
+					break;
 				 }
 			  }
 		   }

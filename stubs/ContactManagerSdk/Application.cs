@@ -48,18 +48,21 @@ namespace Act.UI
         public CommandBarCollection CommandBarCollection { get; private set; }
     }
 
+    /// <summary>
+    /// A contact view's command bars: the host's general toolbar, then the view's own.
+    /// </summary>
     internal class ContactView : IView
     {
-        private CommandBar m_Toolbar;
+        private CommandBar[] m_Toolbars;
 
-        public ContactView(CommandBar toolbar)
+        public ContactView(params CommandBar[] toolbars)
         {
-            m_Toolbar = toolbar;
+            m_Toolbars = toolbars;
         }
 
         public CommandBar[] GetCommandBarCollection()
         {
-            return new[] { m_Toolbar };
+            return m_Toolbars;
         }
     }
 
@@ -87,9 +90,10 @@ namespace Act.UI
             MainMenuStrip = m_Menu;
 
             ActFramework = new ActFramework();
-            Explorer = new ActExplorer(new CommandBarCollection("Connected Menus", "Contact Detail Toolbar", "Contact List Toolbar"));
-            m_Views.Add(ContactDetailView, new ContactView(Explorer.CommandBarCollection["Contact Detail Toolbar"]));
-            m_Views.Add(ContactListView, new ContactView(Explorer.CommandBarCollection["Contact List Toolbar"]));
+            Explorer = new ActExplorer(new CommandBarCollection("Connected Menus", "ACT! Toolbar", "Contact Detail Toolbar", "Contact List Toolbar"));
+            CommandBarCollection bars = Explorer.CommandBarCollection;
+            m_Views.Add(ContactDetailView, new ContactView(bars["ACT! Toolbar"], bars["Contact Detail Toolbar"]));
+            m_Views.Add(ContactListView, new ContactView(bars["ACT! Toolbar"], bars["Contact List Toolbar"]));
 
             CommandBarControlCollection menus = Explorer.CommandBarCollection["Connected Menus"].ControlCollection;
             menus.Add(new CommandBarControl("File", null, null, MenuUrn + "file", null, CommandBarControl.ItemDisplayStyle.Text, true));
@@ -222,8 +226,11 @@ namespace Act.UI
             m_Toolbar.Items.Clear();
             if (CurrentView != null)
             {
-                foreach (CommandBarControl button in CurrentView.GetCommandBarCollection()[0].ControlCollection)
-                    m_Toolbar.Items.Add(NewItem(button, false));
+                foreach (CommandBar bar in CurrentView.GetCommandBarCollection())
+                {
+                    foreach (CommandBarControl button in bar.ControlCollection)
+                        m_Toolbar.Items.Add(NewItem(button, false));
+                }
             }
             string layout = UILayoutDesignerManager == null ? "(none)"
                 : Path.GetFileNameWithoutExtension(UILayoutDesignerManager.GetCurrentLayout(LayoutType.Detail).fileName);

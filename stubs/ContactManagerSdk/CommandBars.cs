@@ -40,11 +40,10 @@ namespace Act.UI.Core
         }
 
         /// <summary>
-        /// URNs are unique among the sub-items: an item with the URN of another replaces it.
+        /// An item is added even when another has its URN, so adding one twice shows it twice.
         /// </summary>
         public void AddSubItem(CommandBarControl item)
         {
-            m_SubItems.RemoveAll(c => c.Urn == item.Urn);
             m_SubItems.Add(item);
         }
 

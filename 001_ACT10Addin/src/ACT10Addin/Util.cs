@@ -76,9 +76,9 @@ namespace ACT10Addin
 
                 dirPath = dirPath + @"\ACTAddin";
                 DateTime writetime = DateTime.Now;
-                // The file name is "ACTAddin" followed by the year, month and day, so the name
-                // changes daily.
-                dirPath = dirPath + writetime.Year.ToString() + writetime.Month.ToString() + writetime.Day.ToString();
+                // The file name is "ACTAddin" followed by the year and the two-digit month and day,
+                // so the name changes daily and no two days share one.
+                dirPath = dirPath + writetime.Year.ToString() + writetime.Month.ToString("00") + writetime.Day.ToString("00");
                 dirPath = dirPath + ".log";
 
                 return dirPath;
@@ -86,6 +86,10 @@ namespace ACT10Addin
             catch
             {
                 return string.Empty;
+            }
+            finally
+            {
+                regKey.Close();
             }
         }
 

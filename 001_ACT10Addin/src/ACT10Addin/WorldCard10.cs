@@ -74,7 +74,7 @@ namespace ACT10Addin
         private string m_Add_LogoPath = string.Empty;
         /// <summary>
         /// These are the image paths staged for an existing contact, used and cleared by
-        /// UpdateModifiedContact.
+        /// UpdateModifiedContact, and cleared when another contact is opened.
         /// </summary>
         private string m_Modify_CardFrontPath = string.Empty;
         private string m_Modify_CardBackPath = string.Empty;
@@ -282,15 +282,16 @@ namespace ACT10Addin
             }
         } //public bool Initialize(string in_XmlPADFile)
         /// <summary>
-        /// This state is shared between the COM entry points and their pool-thread workers.
+        /// This state is shared between the COM entry points and their pool-thread workers. The
+        /// flags are volatile, so the caller's loop sees the result set before the end flag.
         /// </summary>
         private string strXmlPADFile;
         private string strUserName;
         private string strPassword;
-        private bool bLogOnEnd;
-        private bool bLogOnSuccessful;
-        private bool bInitialEnd;
-        private bool bInitialSuccessful;
+        private volatile bool bLogOnEnd;
+        private volatile bool bLogOnSuccessful;
+        private volatile bool bInitialEnd;
+        private volatile bool bInitialSuccessful;
         /// <summary>
         /// This first makes sure the three Card fields "Name Card-Front", "Name Card-Back" and
         /// "Logo" exist, then adds them to every contact layout (.cly) that does not yet have a
@@ -798,19 +799,8 @@ namespace ACT10Addin
                 // create the field
                 newPersonField = new FieldDescriptor(in_DisplayName, RecordType.Person,
                         in_FieldDataType);
-                // save the field 
-                m_ActFramework.Fields.Save(newPersonField);
-            }
-            catch (Exception ex)
-            {
-                m_ActFramework.Database.UnlockDatabase();
-                throw ex;
-            }
-
-            if (newPersonField != null)
-            {
-                // These properties are set after Save on the returned descriptor. Only string
-                // fields get a length attribute, and Card fields are created with length 0.
+                // These properties are set before Save, so they are saved with the field. Only
+                // string fields get a length attribute, and Card fields are created with length 0.
                 newPersonField.IsPrimary = false;
                 newPersonField.IsTracked = false;
                 newPersonField.AllowEmpty = true;
@@ -821,7 +811,15 @@ namespace ACT10Addin
                     newPersonField.Attributes[FieldProperty.StringSize] = new
                         LengthAttribute(in_Length);
                 }
+                // save the field 
+                m_ActFramework.Fields.Save(newPersonField);
             }
+            catch (Exception ex)
+            {
+                m_ActFramework.Database.UnlockDatabase();
+                throw ex;
+            }
+
             m_ActFramework.Database.UnlockDatabase();
             return newPersonField;
         }
@@ -1238,8 +1236,8 @@ namespace ACT10Addin
         /// <summary>
         /// The opened contact is cached across calls that use the same GUID, so a run of Get/Modify
         /// calls on one contact looks it up only once. Passing a different GUID drops the cached
-        /// contact and clears every staged change in m_ModifyFields. This means staged
-        /// modifications only survive while every call uses the same GUID.
+        /// contact and clears every staged change in m_ModifyFields and the staged image paths.
+        /// This means staged modifications only survive while every call uses the same GUID.
         /// </summary>
         private bool OpenExistedContact(ref Guid GUID)
         {
@@ -1258,6 +1256,9 @@ namespace ACT10Addin
                 {
                     m_ModifyFields.Clear();
                 }
+                m_Modify_CardFrontPath = string.Empty;
+                m_Modify_CardBackPath = string.Empty;
+                m_Modify_LogoPath = string.Empty;
             }
 
             // m_ModifyFields is created with the object and never set to null in this class, so
@@ -1528,8 +1529,8 @@ namespace ACT10Addin
         /// <summary>
         /// This ends a Get/Modify session. It drops the cached contact, deletes the last temp image
         /// files handed out by GetStringFieldValue, and discards staged changes. The Modify image
-        /// paths are not touched here, only in UpdateModifiedContact. Callers must be done with the
-        /// returned image paths before calling this.
+        /// paths are not touched here; UpdateModifiedContact clears them, and so does opening the
+        /// next contact. Callers must be done with the returned image paths before calling this.
         /// </summary>
         public void CloseExistedContact()
         {
@@ -1922,20 +1923,38 @@ namespace ACT10Addin
                         if (m_Add_CardFrontPath.Length > 0 && File.Exists(m_Add_CardFrontPath))
                         {
                             contactImage = System.Drawing.Image.FromFile(m_Add_CardFrontPath);
-                            SetImageToPictureField(ref m_NewContact, ref m_DisplayName_CardFront, ref contactImage);
-                            contactImage.Dispose();
+                            try
+                            {
+                                SetImageToPictureField(ref m_NewContact, ref m_DisplayName_CardFront, ref contactImage);
+                            }
+                            finally
+                            {
+                                contactImage.Dispose();
+                            }
                         }
                         if (m_Add_CardBackPath.Length > 0 && File.Exists(m_Add_CardBackPath))
                         {
                             contactImage = System.Drawing.Image.FromFile(m_Add_CardBackPath);
-                            SetImageToPictureField(ref m_NewContact, ref m_DisplayName_CardBack, ref contactImage);
-                            contactImage.Dispose();
+                            try
+                            {
+                                SetImageToPictureField(ref m_NewContact, ref m_DisplayName_CardBack, ref contactImage);
+                            }
+                            finally
+                            {
+                                contactImage.Dispose();
+                            }
                         }
                         if (m_Add_LogoPath.Length > 0 && File.Exists(m_Add_LogoPath))
                         {
                             contactImage = System.Drawing.Image.FromFile(m_Add_LogoPath);
-                            SetImageToPictureField(ref m_NewContact, ref m_DisplayName_Logo, ref contactImage);
-                            contactImage.Dispose();
+                            try
+                            {
+                                SetImageToPictureField(ref m_NewContact, ref m_DisplayName_Logo, ref contactImage);
+                            }
+                            finally
+                            {
+                                contactImage.Dispose();
+                            }
                         }
 
                     }//end 
@@ -2404,20 +2423,38 @@ namespace ACT10Addin
                     if (m_Modify_CardFrontPath.Length > 0 && File.Exists(m_Modify_CardFrontPath))
                     {
                         contactImage = System.Drawing.Image.FromFile(m_Modify_CardFrontPath);
-                        SetImageToPictureField(ref m_ExistedContact, ref m_DisplayName_CardFront, ref contactImage);
-                        contactImage.Dispose();
+                        try
+                        {
+                            SetImageToPictureField(ref m_ExistedContact, ref m_DisplayName_CardFront, ref contactImage);
+                        }
+                        finally
+                        {
+                            contactImage.Dispose();
+                        }
                     }
                     if (m_Modify_CardBackPath.Length > 0 && File.Exists(m_Modify_CardBackPath))
                     {
                         contactImage = System.Drawing.Image.FromFile(m_Modify_CardBackPath);
-                        SetImageToPictureField(ref m_ExistedContact, ref m_DisplayName_CardBack, ref contactImage);
-                        contactImage.Dispose();
+                        try
+                        {
+                            SetImageToPictureField(ref m_ExistedContact, ref m_DisplayName_CardBack, ref contactImage);
+                        }
+                        finally
+                        {
+                            contactImage.Dispose();
+                        }
                     }
                     if (m_Modify_LogoPath.Length > 0 && File.Exists(m_Modify_LogoPath))
                     {
                         contactImage = System.Drawing.Image.FromFile(m_Modify_LogoPath);
-                        SetImageToPictureField(ref m_ExistedContact, ref m_DisplayName_Logo, ref contactImage);
-                        contactImage.Dispose();
+                        try
+                        {
+                            SetImageToPictureField(ref m_ExistedContact, ref m_DisplayName_Logo, ref contactImage);
+                        }
+                        finally
+                        {
+                            contactImage.Dispose();
+                        }
                     }
 
                     // The image paths are cleared after every commit attempt, so an image is never

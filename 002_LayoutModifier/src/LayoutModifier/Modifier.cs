@@ -449,6 +449,11 @@ namespace LayoutModifier
                     {
                         databaseFile.Append(string.Format("Shared Documents\\ACT\\ACT for Windows {0}\\Databases\\Act{1}Demo-database files\\Layouts\\", nActVersion, nDemoYear));
                     }
+                    else
+                    {
+                        // Neither documents folder exists, so there is no demo layout folder.
+                        databaseFile.Length = 0;
+                    }
 
                     string layoutFolder = databaseFile.ToString();
                     if (Directory.Exists(layoutFolder) == true)
