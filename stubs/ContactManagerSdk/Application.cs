@@ -95,7 +95,7 @@ namespace Act.UI
             m_Views.Add(ContactDetailView, new ContactView(bars["ACT! Toolbar"], bars["Contact Detail Toolbar"]));
             m_Views.Add(ContactListView, new ContactView(bars["ACT! Toolbar"], bars["Contact List Toolbar"]));
 
-            CommandBarControlCollection menus = Explorer.CommandBarCollection["Connected Menus"].ControlCollection;
+            CommandBarControlCollection menus = bars["Connected Menus"].ControlCollection;
             menus.Add(new CommandBarControl("File", null, null, MenuUrn + "file", null, CommandBarControl.ItemDisplayStyle.Text, true));
             menus.Add(new CommandBarControl("View", null, null, MenuUrn + "view", null, CommandBarControl.ItemDisplayStyle.Text, true));
             menus.Add(new CommandBarControl("Tools", null, null, MenuUrn + "tools", null, CommandBarControl.ItemDisplayStyle.Text, true));
