@@ -33,7 +33,6 @@ namespace ACT10Addin
             {
                 DateTime writetime = DateTime.Now;
 
-                string str3 = writetime.ToString();
                 // An empty path from GetLogPath makes FileInfo throw, and the catch then drops the
                 // line without reporting it.
                 FileInfo fi = new FileInfo(GetLogPath());
@@ -48,7 +47,7 @@ namespace ACT10Addin
                     debugWriter = new StreamWriter(fi.Open(FileMode.Create, FileAccess.Write, FileShare.ReadWrite));
                 }
 
-                debugWriter.WriteLine(str3 + "   " + output);
+                debugWriter.WriteLine(writetime.ToString() + "   " + output);
                 debugWriter.Close();
             }
             catch (Exception)
@@ -58,10 +57,9 @@ namespace ACT10Addin
 
         private string GetLogPath()
         {
-            Microsoft.Win32.RegistryKey st = Registry.CurrentUser;
-            Microsoft.Win32.RegistryKey regKey = st.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
+            Microsoft.Win32.RegistryKey regKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
 
-            if ((regKey == null))
+            if (regKey == null)
             {
                 return string.Empty;
             }

@@ -137,8 +137,7 @@ namespace ACT10Addin
                 // keeps the caller here.
                 while (bLogOnEnd == false)
                 {
-                    Win32FuncInvoker WFI = new Win32FuncInvoker();
-                    WFI.PeekMessage_win32();
+                    new Win32FuncInvoker().PeekMessage_win32();
                     Thread.Sleep(100);
                 }
 
@@ -223,7 +222,6 @@ namespace ACT10Addin
         {
             bool bCanLock;
             int i = 0;
-            i = 0;
             bCanLock = m_ActFramework.Database.CanILockImmediately();
 
             while (!bCanLock)
@@ -266,8 +264,7 @@ namespace ACT10Addin
 
                 while (bInitialEnd == false)
                 {
-                    Win32FuncInvoker WFI = new Win32FuncInvoker();
-                    WFI.PeekMessage_win32();
+                    new Win32FuncInvoker().PeekMessage_win32();
                     Thread.Sleep(100);
                 }
                 logUtil.WriteLine("Initialize() end");
@@ -509,8 +506,7 @@ namespace ACT10Addin
                 m_ActFramework.LogOff();
             }
             GC.SuppressFinalize(this);
-            ISWin32API IS_Win32API = new ISWin32API();
-            IS_Win32API.PostMessage();
+            new ISWin32API().PostMessage();
         }
 
         /// <summary>
@@ -703,8 +699,7 @@ namespace ACT10Addin
                 {
                     m_ActFramework.Contacts.DeleteContact(contact);
                     SetErrorMessage(ACT9MSG_ErrorCode.NONE);
-                    ISWin32API IS_Win32API = new ISWin32API();
-                    IS_Win32API.PostMessage();
+                    new ISWin32API().PostMessage();
                     return true;
                 }
                 else
@@ -734,7 +729,6 @@ namespace ACT10Addin
             logUtil.WriteLine("GetCustomFieldDescriptor start");            
             int i = 0;
             bool bSuccessful = false;
-            i = 0;
             ContactFieldDescriptor contactFieldDescriptor = GetCustomFieldDescriptorinACTDatabase(ref in_DisplayName,
                 in_FieldDataType, ref bSuccessful);
             while (!bSuccessful)
@@ -1102,9 +1096,7 @@ namespace ACT10Addin
             // the "TABLE.COLUMN" form. The descriptor is used without a null check, so an unknown
             // name throws.
             ContactFieldDescriptor fieldDescriptor = m_ActFramework.Contacts.GetContactFieldDescriptor(FieldName, true);
-            object fieldValue;
-            fieldValue = fieldDescriptor.GetValue(CurrentContact);
-            return fieldValue;
+            return fieldDescriptor.GetValue(CurrentContact);
         }
 
         private void RetrieveFieldValue(Contact CurrentContact, string FieldName, out string OutputValue)
@@ -1120,7 +1112,7 @@ namespace ACT10Addin
             object objValue = RetrieveFieldValue(CurrentContact, FieldName);
             // Null becomes 0. A stored value that is not a boxed int throws, because unboxing
             // needs the exact type.
-            OutputValue = objValue == null ? (int)0 : (int)objValue;
+            OutputValue = objValue == null ? 0 : (int)objValue;
         }
         private void RetrieveFieldValue(Contact CurrentContact, string FieldName, out DateTime OutputValue)
         {
@@ -1148,78 +1140,78 @@ namespace ACT10Addin
             {
                 // GetContactReference returns null for an unknown GUID. The member access on the
                 // next line then throws, and the catch returns false.
-                Contact m_Contact = GetContactReference(ref GUID);
+                Contact contact = GetContactReference(ref GUID);
 
-                Fields.FULLNAME = m_Contact.FullName;
-                Fields.COMPANYNAME = m_Contact.Company;
-                Fields.TYPENUM = m_Contact.ContactType.ToString();
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.CREATEUSERNAME", out Fields.CREATEUSERNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.EDITUSERNAME", out Fields.EDITUSERNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.MANAGERUSERNAME", out Fields.MANAGERUSERNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_LINE2", out Fields.BUSINESS_LINE2);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BIRTHDATE", out Fields.BIRTHDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_LINE3", out Fields.HOME_LINE3);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.MOBILE_PHONE", out Fields.MOBILE_PHONE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.ALTERNATE_PHONE", out Fields.ALTERNATE_PHONE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.CONTACTWEBADDRESS", out Fields.CONTACTWEBADDRESS);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.SPOUSENAME", out Fields.SPOUSENAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_PHONE", out Fields.BUSINESS_PHONE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_COUNTRYNAME", out Fields.BUSINESS_COUNTRYNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.DEPARTMENT", out Fields.DEPARTMENT);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.FAX_SUFFIX", out Fields.FAX_SUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.NAMESUFFIX", out Fields.NAMESUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.CATEGORY", out Fields.CATEGORY);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.MOBILE_SUFFIX", out Fields.MOBILE_SUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER5", out Fields.USER5);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER3", out Fields.USER3);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_LINE1", out Fields.HOME_LINE1);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.NAMEPREFIX", out Fields.NAMEPREFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_LINE1", out Fields.BUSINESS_LINE1);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_CITY", out Fields.HOME_CITY);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTATTEMPTDATE", out Fields.LASTATTEMPTDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTRESULTS", out Fields.LASTRESULTS);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTEMAILDATE", out Fields.LASTEMAILDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTMEETDATE", out Fields.LASTMEETDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.PERSONAL_EMAIL", out Fields.PERSONAL_EMAIL);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.EDITDATE", out Fields.EDITDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_PHONE", out Fields.HOME_PHONE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.INSTANTMSGID", out Fields.INSTANTMSGID);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.FIRSTNAME", out Fields.FIRSTNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_SUFFIX", out Fields.BUSINESS_SUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.PAGER_SUFFIX", out Fields.PAGER_SUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.SALUTATION", out Fields.SALUTATION);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.PAGER_PHONE", out Fields.PAGER_PHONE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTNAME", out Fields.LASTNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.FAX_PHONE", out Fields.FAX_PHONE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_LINE2", out Fields.HOME_LINE2);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_EMAIL", out Fields.BUSINESS_EMAIL);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_COUNTRYNAME", out Fields.HOME_COUNTRYNAME);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_SUFFIX", out Fields.HOME_SUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTREACHDATE", out Fields.LASTREACHDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_STATE", out Fields.BUSINESS_STATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.ISIMPORTED", out Fields.ISIMPORTED);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.REFERREDBY", out Fields.REFERREDBY);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER10", out Fields.USER10);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER7", out Fields.USER7);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER6", out Fields.USER6);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER4", out Fields.USER4);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.CREATEDATE", out Fields.CREATEDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER2", out Fields.USER2);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER1", out Fields.USER1);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_CITY", out Fields.BUSINESS_CITY);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_LINE3", out Fields.BUSINESS_LINE3);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.ISPRIVATE", out Fields.ISPRIVATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER9", out Fields.USER9);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.USER8", out Fields.USER8);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_STATE", out Fields.HOME_STATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.ALTERNATE_SUFFIX", out Fields.ALTERNATE_SUFFIX);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.JOBTITLE", out Fields.JOBTITLE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.LASTLETTERDATE", out Fields.LASTLETTERDATE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.HOME_POSTALCODE", out Fields.HOME_POSTALCODE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.BUSINESS_POSTALCODE", out Fields.BUSINESS_POSTALCODE);
-                RetrieveFieldValue(m_Contact, "TBL_CONTACT.MIDDLENAME", out Fields.MIDDLENAME);
+                Fields.FULLNAME = contact.FullName;
+                Fields.COMPANYNAME = contact.Company;
+                Fields.TYPENUM = contact.ContactType.ToString();
+                RetrieveFieldValue(contact, "TBL_CONTACT.CREATEUSERNAME", out Fields.CREATEUSERNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.EDITUSERNAME", out Fields.EDITUSERNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.MANAGERUSERNAME", out Fields.MANAGERUSERNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_LINE2", out Fields.BUSINESS_LINE2);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BIRTHDATE", out Fields.BIRTHDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_LINE3", out Fields.HOME_LINE3);
+                RetrieveFieldValue(contact, "TBL_CONTACT.MOBILE_PHONE", out Fields.MOBILE_PHONE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.ALTERNATE_PHONE", out Fields.ALTERNATE_PHONE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.CONTACTWEBADDRESS", out Fields.CONTACTWEBADDRESS);
+                RetrieveFieldValue(contact, "TBL_CONTACT.SPOUSENAME", out Fields.SPOUSENAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_PHONE", out Fields.BUSINESS_PHONE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_COUNTRYNAME", out Fields.BUSINESS_COUNTRYNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.DEPARTMENT", out Fields.DEPARTMENT);
+                RetrieveFieldValue(contact, "TBL_CONTACT.FAX_SUFFIX", out Fields.FAX_SUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.NAMESUFFIX", out Fields.NAMESUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.CATEGORY", out Fields.CATEGORY);
+                RetrieveFieldValue(contact, "TBL_CONTACT.MOBILE_SUFFIX", out Fields.MOBILE_SUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER5", out Fields.USER5);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER3", out Fields.USER3);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_LINE1", out Fields.HOME_LINE1);
+                RetrieveFieldValue(contact, "TBL_CONTACT.NAMEPREFIX", out Fields.NAMEPREFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_LINE1", out Fields.BUSINESS_LINE1);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_CITY", out Fields.HOME_CITY);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTATTEMPTDATE", out Fields.LASTATTEMPTDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTRESULTS", out Fields.LASTRESULTS);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTEMAILDATE", out Fields.LASTEMAILDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTMEETDATE", out Fields.LASTMEETDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.PERSONAL_EMAIL", out Fields.PERSONAL_EMAIL);
+                RetrieveFieldValue(contact, "TBL_CONTACT.EDITDATE", out Fields.EDITDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_PHONE", out Fields.HOME_PHONE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.INSTANTMSGID", out Fields.INSTANTMSGID);
+                RetrieveFieldValue(contact, "TBL_CONTACT.FIRSTNAME", out Fields.FIRSTNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_SUFFIX", out Fields.BUSINESS_SUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.PAGER_SUFFIX", out Fields.PAGER_SUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.SALUTATION", out Fields.SALUTATION);
+                RetrieveFieldValue(contact, "TBL_CONTACT.PAGER_PHONE", out Fields.PAGER_PHONE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTNAME", out Fields.LASTNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.FAX_PHONE", out Fields.FAX_PHONE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_LINE2", out Fields.HOME_LINE2);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_EMAIL", out Fields.BUSINESS_EMAIL);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_COUNTRYNAME", out Fields.HOME_COUNTRYNAME);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_SUFFIX", out Fields.HOME_SUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTREACHDATE", out Fields.LASTREACHDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_STATE", out Fields.BUSINESS_STATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.ISIMPORTED", out Fields.ISIMPORTED);
+                RetrieveFieldValue(contact, "TBL_CONTACT.REFERREDBY", out Fields.REFERREDBY);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER10", out Fields.USER10);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER7", out Fields.USER7);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER6", out Fields.USER6);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER4", out Fields.USER4);
+                RetrieveFieldValue(contact, "TBL_CONTACT.CREATEDATE", out Fields.CREATEDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER2", out Fields.USER2);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER1", out Fields.USER1);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_CITY", out Fields.BUSINESS_CITY);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_LINE3", out Fields.BUSINESS_LINE3);
+                RetrieveFieldValue(contact, "TBL_CONTACT.ISPRIVATE", out Fields.ISPRIVATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER9", out Fields.USER9);
+                RetrieveFieldValue(contact, "TBL_CONTACT.USER8", out Fields.USER8);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_STATE", out Fields.HOME_STATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.ALTERNATE_SUFFIX", out Fields.ALTERNATE_SUFFIX);
+                RetrieveFieldValue(contact, "TBL_CONTACT.JOBTITLE", out Fields.JOBTITLE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.LASTLETTERDATE", out Fields.LASTLETTERDATE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.HOME_POSTALCODE", out Fields.HOME_POSTALCODE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.BUSINESS_POSTALCODE", out Fields.BUSINESS_POSTALCODE);
+                RetrieveFieldValue(contact, "TBL_CONTACT.MIDDLENAME", out Fields.MIDDLENAME);
                 // The access level comes from VWT_CONTACTACCESS rather than TBL_CONTACT.
-                RetrieveFieldValue(m_Contact, "VWT_CONTACTACCESS.ACCESS_LEVEL", out Fields.ACCESS_LEVEL);
+                RetrieveFieldValue(contact, "VWT_CONTACTACCESS.ACCESS_LEVEL", out Fields.ACCESS_LEVEL);
                 SetErrorMessage(ACT9MSG_ErrorCode.NONE);
                 return true;
             }
@@ -1644,9 +1636,9 @@ namespace ACT10Addin
                 AddFieldValue(newContact, "TBL_CONTACT.USER1", Fields.USER1);
                 AddFieldValue(newContact, "TBL_CONTACT.BUSINESS_CITY", Fields.BUSINESS_CITY);
                 AddFieldValue(newContact, "TBL_CONTACT.BUSINESS_LINE3", Fields.BUSINESS_LINE3);
-                // The bool is boxed so that the object overload is chosen. A boxed bool is never
-                // null, so ISPRIVATE is always written unless the field is read-only.
-                AddFieldValue(newContact, "TBL_CONTACT.ISPRIVATE", (object)Fields.ISPRIVATE);
+                // The bool goes to the object overload, where it is never null, so ISPRIVATE is
+                // always written unless the field is read-only.
+                AddFieldValue(newContact, "TBL_CONTACT.ISPRIVATE", Fields.ISPRIVATE);
                 AddFieldValue(newContact, "TBL_CONTACT.USER9", Fields.USER9);
                 AddFieldValue(newContact, "TBL_CONTACT.USER8", Fields.USER8);
                 AddFieldValue(newContact, "TBL_CONTACT.HOME_STATE", Fields.HOME_STATE);
@@ -1962,8 +1954,7 @@ namespace ACT10Addin
                     m_Add_CardFrontPath = string.Empty;
                     m_Add_CardBackPath = string.Empty;
                     m_Add_LogoPath = string.Empty;
-                    ISWin32API IS_Win32API = new ISWin32API();
-                    IS_Win32API.PostMessage();
+                    new ISWin32API().PostMessage();
 
                     if (bGotDuplicate)
                     {
@@ -2172,17 +2163,17 @@ namespace ACT10Addin
         /// </summary>
         private ushort GetSizeOfStringField(ref ContactFieldDescriptor field)
         {
-            ushort us = 0;
+            ushort size = 0;
             for (int i = 0; i < field.Attributes.Count; i++)
             {
                 if (field.Attributes[i].GetType().Name.Equals("StringSizeAttribute"))
                 {
-                    Act.Framework.MutableEntities.StringSizeAttribute SizeAttribute = (Act.Framework.MutableEntities.StringSizeAttribute)field.Attributes[i];
-                    us = SizeAttribute.Size;
+                    Act.Framework.MutableEntities.StringSizeAttribute sizeAttribute = (Act.Framework.MutableEntities.StringSizeAttribute)field.Attributes[i];
+                    size = sizeAttribute.Size;
                     break;
                 }
             }
-            return us;
+            return size;
         }
 
         /// <summary>
@@ -2193,10 +2184,10 @@ namespace ACT10Addin
         private string FilterStringSize(string FieldName, ref string FieldValue)
         {
             ContactFieldDescriptor cfd = m_ActFramework.Contacts.GetContactFieldDescriptor(FieldName, true);
-            ushort featureSize = GetSizeOfStringField(ref cfd);
-            if (FieldValue.Length > featureSize)
+            ushort fieldSize = GetSizeOfStringField(ref cfd);
+            if (FieldValue.Length > fieldSize)
             {
-                return FieldValue.Substring(0, featureSize);
+                return FieldValue.Substring(0, fieldSize);
             }
             else
             {
@@ -2211,10 +2202,10 @@ namespace ACT10Addin
         private int FilterStringSize(string FieldName, int StringLength)
         {
             ContactFieldDescriptor cfd = m_ActFramework.Contacts.GetContactFieldDescriptor(FieldName, true);
-            ushort featureSize = GetSizeOfStringField(ref cfd);
-            if (StringLength > featureSize)
+            ushort fieldSize = GetSizeOfStringField(ref cfd);
+            if (StringLength > fieldSize)
             {
-                return featureSize;
+                return fieldSize;
             }
             else
             {
@@ -2471,8 +2462,7 @@ namespace ACT10Addin
                         SetErrorMessage(ACT9MSG_ErrorCode.NONE);
                     }
                     // The window message is posted even when the field update returned false.
-                    ISWin32API IS_Win32API = new ISWin32API();
-                    IS_Win32API.PostMessage();
+                    new ISWin32API().PostMessage();
                     return bUpdateStatus;
                 }
                 else
