@@ -263,14 +263,14 @@ namespace LayoutModifier
 
                 //XcTab Control
                 logUtil.WriteLine("xcTab");
-                XMLTabControl xeSpotlightTabControl = new XMLTabControl(document);
+                XMLTabControl xePictureTabControl = new XMLTabControl(document);
                 // The new tab copies the "type" of the tab before it, so it uses the same tab
                 // class as the layout's existing tabs.
-                xeSpotlightTabControl.Type = previousNode.Attributes["type"].Value;
-                xeSpotlightTabControl.Name = "tabPicture";
-                xeSpotlightTabControl.BackColor = SystemColors.Control;
-                xeSpotlightTabControl.Text = in_ProductName;
-                xeSpotlightTabControl.AutoScroll = true;
+                xePictureTabControl.Type = previousNode.Attributes["type"].Value;
+                xePictureTabControl.Name = "tabPicture";
+                xePictureTabControl.BackColor = SystemColors.Control;
+                xePictureTabControl.Text = in_ProductName;
+                xePictureTabControl.AutoScroll = true;
 
                 //logo
                 logUtil.WriteLine("xcLabel1");
@@ -286,80 +286,80 @@ namespace LayoutModifier
                 xeLogoLabelControl.Location = new Point(640, 5);
 
                 //logo pic
-                XMLPictureBoxControl xePictureBoxControl1 = new XMLPictureBoxControl(document);
-                xePictureBoxControl1.Name = "New Picture Field3";
-                xePictureBoxControl1.BackColor = Color.Transparent;
-                xePictureBoxControl1.ContactFieldDescriptor = m_FieldName_Logo;
-                xePictureBoxControl1.TabIndex = 4;
-                xePictureBoxControl1.Value = "";
-                xePictureBoxControl1.InputKeys = "";
-                xePictureBoxControl1.SizeMode = PictureBoxSizeMode.Zoom;
-                xePictureBoxControl1.Size = new Size(96,96);
-                xePictureBoxControl1.Location = new Point(640, 30);
-                xePictureBoxControl1.TabStop = false;
-                xePictureBoxControl1.BorderStyle = BorderStyle.None;
+                XMLPictureBoxControl xeLogoPictureBoxControl = new XMLPictureBoxControl(document);
+                xeLogoPictureBoxControl.Name = "New Picture Field3";
+                xeLogoPictureBoxControl.BackColor = Color.Transparent;
+                xeLogoPictureBoxControl.ContactFieldDescriptor = m_FieldName_Logo;
+                xeLogoPictureBoxControl.TabIndex = 4;
+                xeLogoPictureBoxControl.Value = "";
+                xeLogoPictureBoxControl.InputKeys = "";
+                xeLogoPictureBoxControl.SizeMode = PictureBoxSizeMode.Zoom;
+                xeLogoPictureBoxControl.Size = new Size(96,96);
+                xeLogoPictureBoxControl.Location = new Point(640, 30);
+                xeLogoPictureBoxControl.TabStop = false;
+                xeLogoPictureBoxControl.BorderStyle = BorderStyle.None;
 
                 //Back side
-                XMLLabelControl xeBackCardPicControl = new XMLLabelControl(document);
-                xeBackCardPicControl.Name = "New Text3";
-                xeBackCardPicControl.TabIndex = 3;
-                xeBackCardPicControl.AutoSize = true;
-                xeBackCardPicControl.Size = new Size(50, 18);
-                xeBackCardPicControl.TextAlign = ContentAlignment.MiddleRight;
-                xeBackCardPicControl.Text = "Back side"; 
-                xeBackCardPicControl.Location = new Point(325, 5);
+                XMLLabelControl xeBackLabelControl = new XMLLabelControl(document);
+                xeBackLabelControl.Name = "New Text3";
+                xeBackLabelControl.TabIndex = 3;
+                xeBackLabelControl.AutoSize = true;
+                xeBackLabelControl.Size = new Size(50, 18);
+                xeBackLabelControl.TextAlign = ContentAlignment.MiddleRight;
+                xeBackLabelControl.Text = "Back side"; 
+                xeBackLabelControl.Location = new Point(325, 5);
   
                 //back pic
-                XMLPictureBoxControl xePictureBoxControl2 = new XMLPictureBoxControl(document);
-                xePictureBoxControl2.Name = "New Picture Field2";
-                xePictureBoxControl2.BorderStyle = BorderStyle.None;
-                xePictureBoxControl2.SizeMode = PictureBoxSizeMode.Zoom;
-                xePictureBoxControl2.Size = new Size(306, 306);
-                xePictureBoxControl2.BackColor = Color.Transparent;
-                xePictureBoxControl2.TabIndex = 2;
-                xePictureBoxControl2.Location = new Point(325, 30);
-                xePictureBoxControl2.ContactFieldDescriptor = m_FieldName_NameCardBack;
-                xePictureBoxControl2.TabStop = false;
-                xePictureBoxControl2.Value = "";
-                xePictureBoxControl2.InputKeys = "";
+                XMLPictureBoxControl xeBackPictureBoxControl = new XMLPictureBoxControl(document);
+                xeBackPictureBoxControl.Name = "New Picture Field2";
+                xeBackPictureBoxControl.BorderStyle = BorderStyle.None;
+                xeBackPictureBoxControl.SizeMode = PictureBoxSizeMode.Zoom;
+                xeBackPictureBoxControl.Size = new Size(306, 306);
+                xeBackPictureBoxControl.BackColor = Color.Transparent;
+                xeBackPictureBoxControl.TabIndex = 2;
+                xeBackPictureBoxControl.Location = new Point(325, 30);
+                xeBackPictureBoxControl.ContactFieldDescriptor = m_FieldName_NameCardBack;
+                xeBackPictureBoxControl.TabStop = false;
+                xeBackPictureBoxControl.Value = "";
+                xeBackPictureBoxControl.InputKeys = "";
 
                 //Front side
-                XMLLabelControl xeCardPicControl = new XMLLabelControl(document);
-                xeCardPicControl.Name = "New Text2";
-                xeCardPicControl.TabIndex = 1;
-                xeCardPicControl.AutoSize = true;
-                xeCardPicControl.Size = new Size(52, 18);
-                xeCardPicControl.TextAlign = ContentAlignment.MiddleRight;
-                xeCardPicControl.Text = "Front side"; 
-                xeCardPicControl.Location = new Point(10, 5);
+                XMLLabelControl xeFrontLabelControl = new XMLLabelControl(document);
+                xeFrontLabelControl.Name = "New Text2";
+                xeFrontLabelControl.TabIndex = 1;
+                xeFrontLabelControl.AutoSize = true;
+                xeFrontLabelControl.Size = new Size(52, 18);
+                xeFrontLabelControl.TextAlign = ContentAlignment.MiddleRight;
+                xeFrontLabelControl.Text = "Front side"; 
+                xeFrontLabelControl.Location = new Point(10, 5);
 
                 //Front pic
-                XMLPictureBoxControl xePictureBoxControl3 = new XMLPictureBoxControl(document);
-                xePictureBoxControl3.Name = "New Picture Field1";
-                xePictureBoxControl3.BorderStyle = BorderStyle.None;
-                xePictureBoxControl3.SizeMode = PictureBoxSizeMode.Zoom;
-                xePictureBoxControl3.Size = new Size(306, 306);
-                xePictureBoxControl3.BackColor = Color.Transparent;
-                xePictureBoxControl3.TabIndex = 0;
-                xePictureBoxControl3.Location = new Point(10, 30);
-                xePictureBoxControl3.ContactFieldDescriptor = m_FieldName_NameCardFront;
-                xePictureBoxControl3.TabStop = false;
-                xePictureBoxControl3.Value = "";
-                xePictureBoxControl3.InputKeys = "";
+                XMLPictureBoxControl xeFrontPictureBoxControl = new XMLPictureBoxControl(document);
+                xeFrontPictureBoxControl.Name = "New Picture Field1";
+                xeFrontPictureBoxControl.BorderStyle = BorderStyle.None;
+                xeFrontPictureBoxControl.SizeMode = PictureBoxSizeMode.Zoom;
+                xeFrontPictureBoxControl.Size = new Size(306, 306);
+                xeFrontPictureBoxControl.BackColor = Color.Transparent;
+                xeFrontPictureBoxControl.TabIndex = 0;
+                xeFrontPictureBoxControl.Location = new Point(10, 30);
+                xeFrontPictureBoxControl.ContactFieldDescriptor = m_FieldName_NameCardFront;
+                xeFrontPictureBoxControl.TabStop = false;
+                xeFrontPictureBoxControl.Value = "";
+                xeFrontPictureBoxControl.InputKeys = "";
 
 
                 // TabIndex runs from 0 on the front picture to 5 on the logo label, although the
                 // controls are appended in the reverse order.
-                xeSpotlightTabControl.AppendControl(xeLogoLabelControl.GetXmlElement());
-                xeSpotlightTabControl.AppendControl(xePictureBoxControl1.GetXmlElement());
-                xeSpotlightTabControl.AppendControl(xeBackCardPicControl.GetXmlElement());
-                xeSpotlightTabControl.AppendControl(xePictureBoxControl2.GetXmlElement());
-                xeSpotlightTabControl.AppendControl(xeCardPicControl.GetXmlElement());
-                xeSpotlightTabControl.AppendControl(xePictureBoxControl3.GetXmlElement());
+                xePictureTabControl.AppendControl(xeLogoLabelControl.GetXmlElement());
+                xePictureTabControl.AppendControl(xeLogoPictureBoxControl.GetXmlElement());
+                xePictureTabControl.AppendControl(xeBackLabelControl.GetXmlElement());
+                xePictureTabControl.AppendControl(xeBackPictureBoxControl.GetXmlElement());
+                xePictureTabControl.AppendControl(xeFrontLabelControl.GetXmlElement());
+                xePictureTabControl.AppendControl(xeFrontPictureBoxControl.GetXmlElement());
 
                 // The tab is inserted before the first Property of Tabs, so it follows the
                 // existing tab objects. The file is saved only after the tree is complete.
-                parentNode.InsertBefore(xeSpotlightTabControl.GetXmlElement(), nextNode);
+                parentNode.InsertBefore(xePictureTabControl.GetXmlElement(), nextNode);
                 document.Save(out_TargetPath);
 
                 return true;

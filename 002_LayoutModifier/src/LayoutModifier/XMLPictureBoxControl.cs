@@ -120,8 +120,8 @@ namespace LayoutModifier
                 // The field descriptor is stored as a nested "Binary" element holding the UTF-8
                 // bytes of the string in Base64. For example, "ab" becomes "YWI=".
                 XmlElement xeInnerXmlOfContactFieldDescriptor = m_XmlDocument.CreateElement("Binary");
-                UTF8Encoding temp = new UTF8Encoding();
-                Byte[] encodedBytes = temp.GetBytes(value.ToCharArray());
+                UTF8Encoding utf8Encoder = new UTF8Encoding();
+                Byte[] encodedBytes = utf8Encoder.GetBytes(value.ToCharArray());
                 xeInnerXmlOfContactFieldDescriptor.InnerText = Convert.ToBase64String(encodedBytes, 0, encodedBytes.Length);
 
                 this.xeContactFieldDescriptor = m_XmlDocument.CreateElement("Property");
