@@ -535,7 +535,7 @@ namespace MitaNix
 				// get the account name
 				if ((contact.AccountId != null) && (contact.AccountId.Length > 0))
 				{
-					SOQLString = "Select Name from account where id = '" + @contact.AccountId + "'";
+					SOQLString = "Select Name from account where id = '" + contact.AccountId + "'";
 					qr = m_Binding.query(SOQLString);
 					if (qr.size > 0)
 					{
@@ -568,7 +568,7 @@ namespace MitaNix
 			try
 			{
                 QueryResult qr = null;
-                Lead Lead = (Lead)m_qrContactId.records[iIndex];
+                Lead lead = (Lead)m_qrContactId.records[iIndex];
 
 				//SOQL Query 
 				string SOQLString = "Select ";
@@ -581,60 +581,60 @@ namespace MitaNix
 						SOQLString += ", ";
 					}
 				}
-                SOQLString += " from Lead where Id = '" + Lead.Id + "'";
+                SOQLString += " from Lead where Id = '" + lead.Id + "'";
 
 				
 				qr = m_Binding.query(SOQLString);
 				m_strErrorMessage = null;
 
-				Lead = (Lead)qr.records[0];
+				lead = (Lead)qr.records[0];
 
-				crd.strId = Lead.Id;
-				crd.strLastName = Lead.LastName;
-				crd.strFirstName = Lead.FirstName;
-				crd.strSalutation = Lead.Salutation;
-				crd.strTitle = Lead.Title;
-				crd.strCompany = Lead.Company;
-				crd.strStreet = Lead.Street;
-				crd.strCity = Lead.City;
-				crd.strState = Lead.State;
-				crd.strPostalCode = Lead.PostalCode;
-                crd.strCountry = Lead.Country;
-				crd.strPhone = Lead.Phone;
-				crd.strMobilePhone = Lead.MobilePhone;
-				crd.strFax = Lead.Fax;
-                crd.strEmail = Lead.Email;
-				crd.strWebsite = Lead.Website;
-				crd.strDescription = Lead.Description;
-				crd.strLeadSource = Lead.LeadSource;
-				crd.strStatus = Lead.Status;
-				crd.strIndustry = Lead.Industry;
-				crd.strRating = Lead.Rating;
-				if (Lead.AnnualRevenue != null)
-					crd.iAnnualRevenue = (double) Lead.AnnualRevenue;
-                if (Lead.NumberOfEmployees != null)
-                    crd.iNumberOfEmployees = (int) Lead.NumberOfEmployees;
-				crd.strOwenerId = Lead.OwnerId;
-                crd.bIsConverted = (bool)Lead.IsConverted;
-                if (Lead.ConvertedDate != null)
-                    crd.dtConvertedDate = (System.DateTime)Lead.ConvertedDate;
-				crd.strConvertedAccountId = Lead.ConvertedAccountId;
-				crd.strConvertedContactId = Lead.ConvertedContactId;
-				crd.strConvertedOpportunityId = Lead.ConvertedOpportunityId;
-                crd.bIsUnreadByOwner = (bool)Lead.IsUnreadByOwner;
-                if (Lead.CreatedDate != null)
-                    crd.dtCreatedDate = (System.DateTime)Lead.CreatedDate;
-                crd.strCreatedById = Lead.CreatedById;
-                if (Lead.LastModifiedDate != null)
-                    crd.dtLastModifiedDate = (System.DateTime)Lead.LastModifiedDate;
-				crd.strLastModifiedById = Lead.LastModifiedById;
-                crd.dtSystemModstamp = (System.DateTime)Lead.SystemModstamp;
-				crd.strSICCode__c = Lead.SICCode__c;
-				crd.strPrimary__c = Lead.Primary__c;
-				if (Lead.NumberofLocations__c != null)
-					crd.iNumberofLocations__c = (double) Lead.NumberofLocations__c;
-				crd.strProductInterest__c = Lead.ProductInterest__c;
-				crd.strCurrentGenerators__c = Lead.CurrentGenerators__c;
+				crd.strId = lead.Id;
+				crd.strLastName = lead.LastName;
+				crd.strFirstName = lead.FirstName;
+				crd.strSalutation = lead.Salutation;
+				crd.strTitle = lead.Title;
+				crd.strCompany = lead.Company;
+				crd.strStreet = lead.Street;
+				crd.strCity = lead.City;
+				crd.strState = lead.State;
+				crd.strPostalCode = lead.PostalCode;
+                crd.strCountry = lead.Country;
+				crd.strPhone = lead.Phone;
+				crd.strMobilePhone = lead.MobilePhone;
+				crd.strFax = lead.Fax;
+                crd.strEmail = lead.Email;
+				crd.strWebsite = lead.Website;
+				crd.strDescription = lead.Description;
+				crd.strLeadSource = lead.LeadSource;
+				crd.strStatus = lead.Status;
+				crd.strIndustry = lead.Industry;
+				crd.strRating = lead.Rating;
+				if (lead.AnnualRevenue != null)
+					crd.iAnnualRevenue = (double) lead.AnnualRevenue;
+                if (lead.NumberOfEmployees != null)
+                    crd.iNumberOfEmployees = (int) lead.NumberOfEmployees;
+				crd.strOwenerId = lead.OwnerId;
+                crd.bIsConverted = (bool)lead.IsConverted;
+                if (lead.ConvertedDate != null)
+                    crd.dtConvertedDate = (System.DateTime)lead.ConvertedDate;
+				crd.strConvertedAccountId = lead.ConvertedAccountId;
+				crd.strConvertedContactId = lead.ConvertedContactId;
+				crd.strConvertedOpportunityId = lead.ConvertedOpportunityId;
+                crd.bIsUnreadByOwner = (bool)lead.IsUnreadByOwner;
+                if (lead.CreatedDate != null)
+                    crd.dtCreatedDate = (System.DateTime)lead.CreatedDate;
+                crd.strCreatedById = lead.CreatedById;
+                if (lead.LastModifiedDate != null)
+                    crd.dtLastModifiedDate = (System.DateTime)lead.LastModifiedDate;
+				crd.strLastModifiedById = lead.LastModifiedById;
+                crd.dtSystemModstamp = (System.DateTime)lead.SystemModstamp;
+				crd.strSICCode__c = lead.SICCode__c;
+				crd.strPrimary__c = lead.Primary__c;
+				if (lead.NumberofLocations__c != null)
+					crd.iNumberofLocations__c = (double) lead.NumberofLocations__c;
+				crd.strProductInterest__c = lead.ProductInterest__c;
+				crd.strCurrentGenerators__c = lead.CurrentGenerators__c;
 
 				m_strErrorMessage = null;
 				return true;													
@@ -1044,17 +1044,17 @@ namespace MitaNix
         public bool DeleteContactRecord(string strId)
 		{
 			DeleteResult[] drDeleteResult ;
-			string[] strId2 ;
+			string[] ids ;
 			try
 			{
       
 				if (DelContactCase(strId) == false) {
 					return false;
 				}
-				strId2 = new string[1];
-				strId2[0] = strId;
+				ids = new string[1];
+				ids[0] = strId;
 
-				drDeleteResult = m_Binding.delete(strId2);
+				drDeleteResult = m_Binding.delete(ids);
 
 				if (drDeleteResult[0].success == true)
 				{
@@ -1077,13 +1077,13 @@ namespace MitaNix
 		public bool DeleteLeadRecord(string strId)
 		{
 			DeleteResult[] drDeleteResult ;
-			string[] strId2 ;
+			string[] ids ;
 			try
 			{
-				strId2 = new string[1];
-				strId2[0] = strId;
+				ids = new string[1];
+				ids[0] = strId;
 
-				drDeleteResult = m_Binding.delete(strId2);
+				drDeleteResult = m_Binding.delete(ids);
 
 				if (drDeleteResult[0].success == true)
 				{
