@@ -134,14 +134,12 @@ namespace WorldCard.Plugin
 				 }
 				 AddMenuItem( m_URN, "Scan Business Cards", "Scan Business Cards", handler ); 
 
-				 bool bResult = false;
-
 				 switch ( commandBars[i].Name )
 				 {
 				 case CONTACT_DETAIL_TOOLBAR:
 					handler = new CommandHandler(CommandBarControl_Click);
 					// continue skips to the next command bar and passes over the break below.
-					if( (bResult = ToolbarItemItemExists(CONTACT_DETAIL_TOOLBAR, m_URN)) )
+					if( ToolbarItemExists(CONTACT_DETAIL_TOOLBAR, m_URN) )
 					{
 					   // Button already added, done with this loop.
 					   continue;
@@ -160,7 +158,7 @@ namespace WorldCard.Plugin
 					   RemoveMenuItem(m_URN);
 					}
 					AddMenuItem( m_URN, "Scan Business Cards", "Scan Business Cards", handler );
-					if( !(bResult = ToolbarItemItemExists(CONTACT_LIST_TOOLBAR, m_URN)) )
+					if( !ToolbarItemExists(CONTACT_LIST_TOOLBAR, m_URN) )
 					{
 					   AddToolbarItem( CONTACT_LIST_TOOLBAR, m_URN, "Scan Business Cards", "Scan Business Cards", handler );
 					}
@@ -192,7 +190,7 @@ namespace WorldCard.Plugin
 		   AddMenuItem( m_URN, m_Text, m_ToolTip, handler ); 
 
 		   // Add the command to the Contact Detail Toolbar.
-		   if (ToolbarItemItemExists(CONTACT_DETAIL_TOOLBAR, m_URN) )
+		   if (ToolbarItemExists(CONTACT_DETAIL_TOOLBAR, m_URN) )
 		   {
 			  // RemoveToolbarItem revokes the shared URN command, including the one AddMenuItem
 			  // just registered. The AddToolbarItem that follows registers it again, so every
@@ -202,7 +200,7 @@ namespace WorldCard.Plugin
 		   AddToolbarItem( CONTACT_DETAIL_TOOLBAR, m_URN, m_Text, m_ToolTip, handler );
 
 		   // Add the command to the Contact List Toolbar.
-		   if (ToolbarItemItemExists(CONTACT_LIST_TOOLBAR, m_URN) )
+		   if (ToolbarItemExists(CONTACT_LIST_TOOLBAR, m_URN) )
 		   {
 			  RemoveToolbarItem(CONTACT_LIST_TOOLBAR, m_URN);
 		   }
@@ -359,7 +357,7 @@ namespace WorldCard.Plugin
 		   }
 		}
 
-		private bool ToolbarItemItemExists( string in_ToolbarName, string in_URN )
+		private bool ToolbarItemExists( string in_ToolbarName, string in_URN )
 		{
 		   // Controls are looked up by URN, not by caption.
 		   return m_ActApplication.Explorer.CommandBarCollection[in_ToolbarName].ControlCollection.Contains( in_URN );
@@ -399,8 +397,7 @@ namespace WorldCard.Plugin
 
 		private string GetPathFromRegistry()
 		{
-			RegistryKey key = Registry.LocalMachine;
-			RegistryKey subKey = key.OpenSubKey("SOFTWARE\\WorldCard60\\Main");
+			RegistryKey subKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\WorldCard60\\Main");
 			// A missing key gives an empty path instead of null.
 			if(subKey == null) return string.Empty;
 			try
