@@ -181,7 +181,7 @@ namespace MitaNix
 					strAccountId = account.Id; 
 					
 					//cache
-					if (number_incache < 1024)
+					if (number_incache < Vaccount.Length)
 					{
 						if (Vaccount[number_incache] == null)
 							Vaccount[number_incache] = new ACCOUNT_RECORD_CACHE();
@@ -239,7 +239,7 @@ namespace MitaNix
 							strId = sr[0].id;
 							
 							//cache
-							if (number_incache < 1024)
+							if (number_incache < Vaccount.Length)
 							{
 								if (Vaccount[number_incache] == null)
 									Vaccount[number_incache] = new ACCOUNT_RECORD_CACHE();

@@ -132,7 +132,7 @@ namespace WorldCard.Plugin
 				 {
 					RemoveMenuItem(m_URN);
 				 }
-				 AddMenuItem( m_URN, "Scan Business Cards", "Scan Business Cards", handler ); 
+				 AddMenuItem( m_URN, m_Text, m_ToolTip, handler ); 
 
 				 switch ( commandBars[i].Name )
 				 {
@@ -147,7 +147,7 @@ namespace WorldCard.Plugin
 					else
 					{
 					   // Button never added, add it.
-					   AddToolbarItem( CONTACT_DETAIL_TOOLBAR, m_URN, "Scan Business Cards", "Scan Business Cards", handler );
+					   AddToolbarItem( CONTACT_DETAIL_TOOLBAR, m_URN, m_Text, m_ToolTip, handler );
 					}
 
 					break;
@@ -157,10 +157,10 @@ namespace WorldCard.Plugin
 					{
 					   RemoveMenuItem(m_URN);
 					}
-					AddMenuItem( m_URN, "Scan Business Cards", "Scan Business Cards", handler );
+					AddMenuItem( m_URN, m_Text, m_ToolTip, handler );
 					if( !ToolbarItemExists(CONTACT_LIST_TOOLBAR, m_URN) )
 					{
-					   AddToolbarItem( CONTACT_LIST_TOOLBAR, m_URN, "Scan Business Cards", "Scan Business Cards", handler );
+					   AddToolbarItem( CONTACT_LIST_TOOLBAR, m_URN, m_Text, m_ToolTip, handler );
 					}
 					break;
 
